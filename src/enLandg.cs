@@ -29,9 +29,9 @@ namespace _ENCHART_PRESENTATION
             // through LandData.
             if (landData != null)
             {
-                foreach (KeyValuePair<(int, int), List<List<Tuple<long, long>>>> lid in landData)
+                foreach (KeyValuePair<(int, int), List<List<Tuple<long, long>>>> cell in landData)
                 {
-                    lid.Value.Clear();
+                    cell.Value.Clear();
                 }
                 landData.Clear();// if exist, clear
             }
