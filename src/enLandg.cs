@@ -64,17 +64,17 @@ namespace _ENCHART_PRESENTATION
             if (landData.ContainsKey((i_lon, i_lat)))
             {
                 List<List<Tuple<long, long>>> plygs = landData[(i_lon, i_lat)];
-                bool sign = false;
+                bool isLand = false;
                 foreach (List<Tuple<long, long>> p in plygs)
                 {
                     // Boundary results (-1) count as land as well as inside (1).
                     if (PointInPolygon(((long)(lon * scale), (long)(lat * scale)), p) != 0)
                     {
-                        sign = true;
+                        isLand = true;
                         break;
                     }
                 }
-                return sign;
+                return isLand;
             }
             else return false;
         }
