@@ -63,9 +63,9 @@ namespace _ENCHART_PRESENTATION
             int i_lat = (int)lat;
             if (landData.ContainsKey((i_lon, i_lat)))
             {
-                List<List<Tuple<long, long>>> plygs = landData[(i_lon, i_lat)];
+                List<List<Tuple<long, long>>> polygons = landData[(i_lon, i_lat)];
                 bool isLand = false;
-                foreach (List<Tuple<long, long>> p in plygs)
+                foreach (List<Tuple<long, long>> p in polygons)
                 {
                     // Boundary results (-1) count as land as well as inside (1).
                     if (PointInPolygon(((long)(lon * scale), (long)(lat * scale)), p) != 0)
